@@ -4,7 +4,7 @@ public partial class BitOperations
 {
 	private Operand BitwiseOr(Operand left, Operand right)
 	{
-		switch (btg(left, right))
+		switch (GetResultTypeCode(left, right))
 		{
 			case TypeCode.Int32:
 				return new Int32Value(left.AsInt32() | right.AsInt32());
@@ -23,7 +23,7 @@ public partial class BitOperations
 
 	private Operand BitwiseAnd(Operand left, Operand right)
 	{
-		switch (btg(left, right))
+		switch (GetResultTypeCode(left, right))
 		{
 			case TypeCode.Int32:
 				return new Int32Value(left.AsInt32() & right.AsInt32());

@@ -164,7 +164,7 @@ public partial class BitOperations
                 float x = (unsigned ? left.Resolve() : left).AsSingle();
                 float y = (unsigned ? right.Resolve() : right).AsSingle();
                 float product = x * y;
-                return new DoubleOperand(product);
+                return new FloatOperand(product);
             }
             case TypeCode.Double:
             {
