@@ -163,8 +163,7 @@ public partial class BitOperations
             {
                 float x = (unsigned ? left.Resolve() : left).AsSingle();
                 float y = (unsigned ? right.Resolve() : right).AsSingle();
-                float product = x * y;
-                return new FloatOperand(product);
+                return new FloatOperand(x * y);
             }
             case TypeCode.Double:
             {
