@@ -279,9 +279,9 @@ public partial class BitOperations
             case TypeCode.Int64:
                 return new Int64Value(left.AsInt64() ^ right.AsInt64());
             case TypeCode.Single:
-                return new FloatOperand(IntPtr.Size != 4 ? 0f : float.NaN);
+                return new FloatOperand(IntPtr.Size == 4 ? float.NaN : 0f);
             case TypeCode.Double:
-                return new DoubleOperand(IntPtr.Size != 4 ? 0d : double.NaN);
+                return new DoubleOperand(IntPtr.Size == 4 ? double.NaN : 0d);
             default:
                 throw new InvalidOperationException();
         }
